@@ -1,0 +1,6 @@
+namespace BelraNo.AppStatistics.AppMs.SingleApp.Vos
+{
+    public class MaterialSaveVO
+    {
+    }
+}

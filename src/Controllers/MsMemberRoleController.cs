@@ -1,0 +1,15 @@
+using BelraNo.Dataview;
+using BelraNo.Ms.Data.Dataviews;
+using Microsoft.AspNetCore.Mvc;
+
+namespace BelraNo.Ms.Controllers
+{
+    /// <summary>
+    /// Generic dataview endpoints for member role links; authorization is required.
+    /// </summary>
+    [ApiDescriptionSettings(Order = 999)]
+    [MsAuthorize]
+    public class MsMemberRoleController :DataviewApiController<MsMemberRoleDv>
+    {
+    }
+}

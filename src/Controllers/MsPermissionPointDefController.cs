@@ -1,0 +1,14 @@
+using Microsoft.AspNetCore.Mvc;
+using BelraNo.Dataview;
+using BelraNo.Ms.Data.Dataviews;
+
+namespace BelraNo.Ms.Controllers;
+
+/// <summary>
+/// Exposes only the inherited generic dataview endpoints for permission point definitions.
+/// </summary>
+[ApiDescriptionSettings(Order = 999)]
+[MsAuthorize]
+public class MsPermissionPointDefController : DataviewApiController<MsPermissionPointDefDv>
+{
+}

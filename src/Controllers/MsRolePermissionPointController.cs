@@ -1,0 +1,14 @@
+using Microsoft.AspNetCore.Mvc;
+using BelraNo.Dataview;
+using BelraNo.Ms.Data.Dataviews;
+
+namespace BelraNo.Ms.Controllers;
+
+/// <summary>
+/// Exposes only the inherited generic dataview endpoints for role permission links.
+/// </summary>
+[ApiDescriptionSettings(Order = 999)]
+[MsAuthorize]
+public class MsRolePermissionPointController : DataviewApiController<MsRolePermissionPointDv>
+{
+}

@@ -1,0 +1,27 @@
+using BelraNo.Ms.Data.Entitys;
+using SqlSugar;
+
+namespace BelraNo.Ms.Message;
+
+/// <summary>
+/// 成员 消息收件人接收实现类
+/// </summary>
+[MessageReceiver(Desc = "指定成员", Key = "MEMBER")]
+public class MemberMessageReceiver : IMessageReceiver
+{
+    /// <summary>
+    /// A null recIds lists all members. An empty list matches none. The label falls back from Name
+    /// to NickName to Account.
+    /// </summary>
+    public async Task<List<MessageReceiverItem>> GetMessageReceiverDataList(ISqlSugarClient dbClient, List<long>? recIds = null)
+    {
+        return await dbClient.Queryable<MsMemberEntity>()
+        .WhereIF(recIds != null, it => recIds!.Contains(it.Id))
+    .Select(it => new MessageReceiverItem
+    {
+        Label = it.Name ?? it.NickName ?? it.Account,
+        Value = it.Id
+    })
+.ToListAsync();
+    }
+}

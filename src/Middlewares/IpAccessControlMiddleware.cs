@@ -1,0 +1,59 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
+
+using BelraNo.Ms.Exceptions;
+using BelraNo.Ms.Data.Entitys;
+using BelraNo.Dataview;
+using BelraNo.Ms.Services;
+using BelraNo.UnifyResult;
+using BelraNo.FriendlyException;
+
+namespace BelraNo.Ms.Middlewares
+{
+    public class IpAccessControlMiddleware
+    {
+        private readonly RequestDelegate NextFunc;
+        private readonly ILogger<IpAccessControlMiddleware> Log;
+        private readonly IOptionsMonitor<MsSettingsOptions> MsAppOptions;
+
+        public IpAccessControlMiddleware(
+            RequestDelegate next,
+            ILogger<IpAccessControlMiddleware> logger,
+            IOptionsMonitor<MsSettingsOptions> msAppOptions)
+        {
+            NextFunc = next;
+            Log = logger;
+            MsAppOptions = msAppOptions;
+        }
+
+        public async Task InvokeAsync(HttpContext context)
+        {
+            bool accessResult = true;
+            var accessUrl = context.GetRemoteIpAddressToIPv4();
+            if (MsAppOptions.CurrentValue.UseIpAccessControl)
+            {
+                var ipAccessService = context.RequestServices.GetService<IIpAccessControlService>();
+                if (ipAccessService != null && accessUrl != null)
+                {
+                    accessResult = ipAccessService.VerifyAccess(accessUrl);
+                    if (!accessResult)
+                    {
+                        accessResult = false;
+                    }
+                }
+            }
+
+            if (accessResult)
+            {
+                await NextFunc(context);
+            }
+            else
+            {
+                Log.LogInformation("IP:" + accessUrl + " 访问被拒绝");
+                await context.Response.WriteAsJsonAsync(new RESTfulResult<object>() { Code = System.Net.HttpStatusCode.Forbidden.GetHashCode(), Msg = "拒绝访问" });
+            }
+        }
+    }
+}
