@@ -5,7 +5,6 @@ using Microsoft.Extensions.DependencyInjection;
 using BelraNo.Ms.Data.Enums;
 using BelraNo.Ms.Exceptions;
 using BelraNo.Ms.Services;
-using BelraNo.Security;
 using BelraNo.UnifyResult;
 
 namespace BelraNo.Ms.Filters;
@@ -36,8 +35,8 @@ public class LoginActionAttribute : Attribute, IAsyncActionFilter, IOrderedFilte
         {
             try
             {
-                //执行登录方法
-                await next();
+                //执行登录方法; the action's exception comes back in the executed context
+                if ((await next()).Exception is { } loginException) throw loginException;
             }
             catch (Exception e)
             {

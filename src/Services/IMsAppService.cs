@@ -1,4 +1,3 @@
-using BelraNo.Cache;
 using BelraNo.Ms.Data.Dtos;
 using BelraNo.Ms.Data.Entitys;
 using BelraNo.Ms.Data.Enums;

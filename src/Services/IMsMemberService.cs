@@ -5,7 +5,7 @@ namespace BelraNo.Ms.Services;
 
 public interface IMsMemberService : ISimpleClient<MsMemberEntity>
 {
-  (string password, string geneRule) CreatePassword();
+  (string password, string encryptedPassword) CreatePassword();
   Task SendPasswordEmail(string emailAddress, string password);
   MsMemberEntity GetBaseMemberInfo(string account);
   /// <summary>

@@ -1,7 +1,6 @@
 using Mapster;
 using BelraNo.DependencyInjection;
 using BelraNo.Dataview;
-using BelraNo.Utility;
 using BelraNo.Ms.Data.Vos;
 using SqlSugar;
 using BelraNo.Ms.Data.Entitys;

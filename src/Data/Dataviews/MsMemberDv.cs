@@ -1,5 +1,4 @@
 using BelraNo.Dataview;
-using BelraNo.Dataview.Interfaces;
 using BelraNo.Ms.Data.Entitys;
 using Microsoft.AspNetCore.Mvc;
 using SqlSugar;

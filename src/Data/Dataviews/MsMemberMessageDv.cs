@@ -1,4 +1,3 @@
-using BelraNo.Core.Data.Client;
 using BelraNo.Dataview;
 using BelraNo.Ms.Data.Entitys;
 using System;
@@ -17,9 +16,9 @@ namespace BelraNo.Ms.Data.Dataviews
         public string Title { get; set; } = string.Empty;
 
         /// <summary>
-        /// Message type is stored as a string column but mapped here to an int.
+        /// Message type, as the message's type column stores it ("Message", "Todo").
         /// </summary>
         [JoinColumn(Alias = "m", Name = nameof(MsMessageEntity.Type))]
-        public int type { get; set; }
+        public string type { get; set; } = string.Empty;
     }
 }

@@ -1,3 +1,5 @@
+using BelraNo.Ms.Data.Entitys;
+
 namespace BelraNo.Ms.Data.Dtos;
 
 /// <summary>

@@ -3,6 +3,10 @@ namespace BelraNo.Ms.Data.Entitys
 {
     public partial class AppRole
     {
+        public long Id { get; set; }
+        public string Name { get; set; } = string.Empty;
+        public string Desc { get; set; } = string.Empty;
+
         /// <summary>
         /// Permission points granted through this role.
         /// </summary>

@@ -7,6 +7,12 @@ namespace BelraNo.Ms.Data.Entitys
     /// </summary>
     public partial class AppRoute
     {
+        public long Id { get; set; }
+        public long? MenuId { get; set; }
+        public string Name { get; set; } = string.Empty;
+        public string Title { get; set; } = string.Empty;
+        public string? Icon { get; set; }
+        public string Route { get; set; } = string.Empty;
 
      
         /// <summary>

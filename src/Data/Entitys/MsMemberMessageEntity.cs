@@ -1,4 +1,3 @@
-using BelraNo.Core.Data;
 using BelraNo.Ms.Filters;
 using SqlSugar;
 
@@ -12,6 +11,12 @@ namespace BelraNo.Ms.Data.Entitys
     {
         [SugarColumn(ColumnName = "member_id", ColumnDescription = "成员id")]
         public long MemberId { get; set; }
+
+        /// <summary>
+        /// The member's account id, read by the member data filter.
+        /// </summary>
+        [SugarColumn(IsIgnore = true)]
+        public long AccountId { get => MemberId; set => MemberId = value; }
 
         [SugarColumn(ColumnName = "message_id", ColumnDescription = "消息id")]
         public long MessageId { get; set; }

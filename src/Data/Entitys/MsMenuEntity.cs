@@ -1,4 +1,3 @@
-using BelraNo.Core.Data;
 using BelraNo.Dataview;
 using BelraNo.Ms.Data.Enums;
 using SqlSugar;

@@ -1,4 +1,3 @@
-using BelraNo.Core.Data;
 using BelraNo.Dataview;
 using SqlSugar;
 using System.ComponentModel.DataAnnotations;

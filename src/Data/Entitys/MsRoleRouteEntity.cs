@@ -1,4 +1,3 @@
-using BelraNo.Core.Data;
 using SqlSugar;
 
 namespace BelraNo.Ms.Data.Entitys

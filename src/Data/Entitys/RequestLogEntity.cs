@@ -1,4 +1,3 @@
-using BelraNo.Core.Data.Abstracts;
 using BelraNo.RequestExtensions.Logging;
 using SqlSugar;
 
