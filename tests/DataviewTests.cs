@@ -17,7 +17,7 @@ public class DataviewTests(AppFactory app)
     private static object Where(string field, string op, string value) => new { conditions = new[] { new { field, op, value } } };
 
     private long SeedMember(string? email = null) =>
-        app.Seed(new MsMemberEntity { Account = AppFactory.NewName(), Email = email, Name = "Member", Password = AppFactory.Hash(AppFactory.Password) });
+        app.Seed(new MsMemberEntity { Account = AppFactory.NewName(), Email = email!, Name = "Member", Password = AppFactory.Hash(AppFactory.Password) });
 
     [Fact]
     public async Task Members_are_listed_without_excluded_roles_approved_and_reset()
