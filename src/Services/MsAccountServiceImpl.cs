@@ -2,8 +2,6 @@ using BelraNo.Authorization;
 using BelraNo.DependencyInjection;
 using BelraNo.FriendlyException;
 using BelraNo.Ms.Data.Entitys;
-using BelraNo.Supports;
-using BelraNo.Supports.DistributedIDGenerator;
 using SqlSugar;
 
 namespace BelraNo.Ms.Services
@@ -12,12 +10,9 @@ namespace BelraNo.Ms.Services
     /// 账号服务实现（MsMemberServiceImpl 在账号表上的对应版本）
     /// </summary>
     /// <param name="db"></param>
-    /// <param name="emailProvider"></param>
-    public class MsAccountServiceImpl(ISqlSugarClient db, IEmailProvider emailProvider) : SimpleClient<MsAccount>(db), IMsAccountService, ISingleton, IPrivateDependency
+    /// <param name="memberService">makes and mails the passwords, as for members</param>
+    public class MsAccountServiceImpl(ISqlSugarClient db, IMsMemberService memberService) : SimpleClient<MsAccount>(db), IMsAccountService, ISingleton, IPrivateDependency
     {
-        private readonly IEmailProvider EmailService = emailProvider;
-        private readonly AppSettingsOptions AppInfo = MkApp.GetOptions<AppSettingsOptions>();
-
         /// <summary>
         /// Tenant and User identities are super accounts, as MsAppServiceImpl decides it.
         /// </summary>
@@ -26,16 +21,7 @@ namespace BelraNo.Ms.Services
         /// <summary>
         /// 初始账号密码：明文与加密后的密码
         /// </summary>
-        public virtual (string, string) CreatePassword()
-        {
-            var password = ShortIDGen.NextID(new GenerationOptions
-            {
-                Length = 16,
-                UseNumbers = true,
-                UseSpecialCharacters = true
-            });
-            return (password, MsMemberServiceImpl.CreatePassword(password));
-        }
+        public virtual (string, string) CreatePassword() => memberService.CreatePassword();
 
         /// <summary>
         /// 通过role列表获取账号
@@ -54,22 +40,7 @@ namespace BelraNo.Ms.Services
         /// <summary>
         /// 发送密码邮件
         /// </summary>
-        public virtual async Task SendPasswordEmail(string emailAddress, string password)
-        {
-            var result = await EmailService.Send(new EmailFormData
-            {
-                Subject = $"[{AppInfo.AppName}] 重置密码",
-                TemplateCode = "ResetPassword",
-                TemplateParams = new { AppName = AppInfo.AppName, Password = password },
-                Content = $"<div>[{AppInfo.AppName}]帮您生成的新密码为:<b>{password}</b></div>",
-                Email = emailAddress
-            });
-
-            if (!result.IsSuccess())
-            {
-                throw Oops.Bah(result.Msg ?? "发送邮件失败");
-            }
-        }
+        public virtual Task SendPasswordEmail(string emailAddress, string password) => memberService.SendPasswordEmail(emailAddress, password);
 
         /// <summary>
         /// 获取登录账号基础信息
