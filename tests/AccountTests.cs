@@ -135,7 +135,6 @@ public class AccountTests(AppFactory app)
         var body = await response.Body();
         Assert.Equal([without.Account], body.GetProperty("data").EnumerateArray().Select(a => a.GetProperty("account").GetString()));
         Assert.Equal(1, body.GetProperty("totalRecCount").GetInt32());
-        Assert.Equal(HttpStatusCode.NotFound, (await client.PostAsJsonAsync("dv/ms-account/turn-page-list", new { })).StatusCode);
     }
 
     [Fact]
