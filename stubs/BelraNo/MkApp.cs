@@ -3,7 +3,6 @@
 using System.Diagnostics;
 using System.Reflection;
 using System.Security.Claims;
-using BelraNo.Dataview;
 using BelraNo.DependencyInjection;
 using BelraNo.RequestExtensions.Logging;
 using BelraNo.Supports;
@@ -12,7 +11,6 @@ using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Mvc.ApplicationParts;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
