@@ -25,10 +25,10 @@ public class MessageTests(AppFactory app)
         var types = await client.GetData("dv/message/receiver/types");
         Assert.Equal(["MEMBER", "ROLE"], types.EnumerateArray().Select(t => t.GetProperty("value").GetString()));
 
-        var memberId = app.Seed(new MsMemberEntity { Account = AppFactory.NewName(), NickName = "Nick" });
-        var members = await client.PostData("dv/message/receiver/data", new { type = "MEMBER", recIds = new[] { memberId } });
-        Assert.Equal("Nick", Assert.Single(members.EnumerateArray()).GetProperty("label").GetString());
-        var roleId = app.Seed(new MsRoleEntity { Name = AppFactory.NewName("role"), Desc = "Readers" });
+        var account = app.SeedAccount();
+        var members = await client.PostData("dv/message/receiver/data", new { type = "MEMBER", recIds = new[] { account.Id } });
+        Assert.Equal(account.Account, Assert.Single(members.EnumerateArray()).GetProperty("label").GetString());
+        var roleId = app.Seed(new MsRole { Name = AppFactory.NewName("role"), Desc = "Readers" });
         Assert.Contains((await client.PostData("dv/message/receiver/data", new { type = "ROLE" })).EnumerateArray(), r => r.GetProperty("value").GetInt64() == roleId);
         Assert.Equal(JsonValueKind.Null, (await client.PostData("dv/message/receiver/data", new { type = "NOBODY" })).ValueKind);
     }
@@ -68,8 +68,8 @@ public class MessageTests(AppFactory app)
     {
         var (sender, _) = await app.SignedIn();
         var (receiver, account) = await app.SignedIn();
-        var roleId = app.Seed(new MsRoleEntity { Name = AppFactory.NewName("role") });
-        app.Seed(new MsMemberRoleEntity { MemberId = account.Id, RoleId = roleId });
+        var roleId = app.Seed(new MsRole { Name = AppFactory.NewName("role") });
+        app.Seed(new MsAccountRole { AccountId = account.Id, RoleId = roleId });
 
         await Send(sender, 2, roleId);
         Assert.Single(await Inbox(receiver));
@@ -99,11 +99,11 @@ public class MessageTests(AppFactory app)
         var received = new TaskCompletionSource<JsonElement>();
         hub.On<JsonElement>("Message", data => received.TrySetResult(data));
         await hub.StartAsync();
-        var (sender, _) = await app.SignedIn();
+        var (sender, senderAccount) = await app.SignedIn();
         await Send(sender, 1, account.Id);
 
         var push = await received.Task.WaitAsync(TimeSpan.FromSeconds(10));
-        Assert.Equal("Message", push.GetProperty("type").GetString());
+        Assert.Equal(("Message", senderAccount.Account), (push.GetProperty("type").GetString(), push.GetProperty("sender").GetProperty("nickName").GetString()));
         Assert.StartsWith("title", push.GetProperty("intro").GetString());
     }
 
@@ -116,13 +116,12 @@ public class MessageTests(AppFactory app)
         Assert.Equal(4, meta.GetProperty("statusTypes").GetArrayLength());
         Assert.Equal("紧急", meta.GetProperty("priorityTypes")[2].GetProperty("label").GetString());
 
-        var memberId = app.Seed(new MsMemberEntity { Account = AppFactory.NewName(), Name = "Ann" });
         var intro = AppFactory.NewName("todo");
-        await creator.PostData("dv/todo/create", new { memberId, intro, content = "Details", relatedMemberIds = new[] { relatedAccount.Id } });
+        await creator.PostData("dv/todo/create", new { memberId = creatorAccount.Id, intro, content = "Details", relatedMemberIds = new[] { relatedAccount.Id } });
         var todo = app.Db.Queryable<MsMemberTodoEntity>().Where(t => t.Intro == intro).First()!;
         Assert.Equal(creatorAccount.Id, todo.Creator);
         var row = Assert.Single(await Inbox(related));
-        Assert.Equal(("Todo", $"Ann->{intro}"), (row.GetProperty("type").GetString(), row.GetProperty("title").GetString()));
+        Assert.Equal(("Todo", $"{creatorAccount.Account}->{intro}"), (row.GetProperty("type").GetString(), row.GetProperty("title").GetString()));
 
         await creator.PostData("dv/todo/modify/status", new { id = todo.Id, status = 2 });
         var changed = app.Db.Queryable<MsMemberTodoEntity>().Where(t => t.Id == todo.Id).First()!;

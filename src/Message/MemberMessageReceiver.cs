@@ -10,16 +10,16 @@ namespace BelraNo.Ms.Message;
 public class MemberMessageReceiver : IMessageReceiver
 {
     /// <summary>
-    /// A null recIds lists all members. An empty list matches none. The label falls back from Name
-    /// to NickName to Account.
+    /// A null recIds lists all members (accounts). An empty list matches none. The label is the
+    /// account name.
     /// </summary>
     public async Task<List<MessageReceiverItem>> GetMessageReceiverDataList(ISqlSugarClient dbClient, List<long>? recIds = null)
     {
-        return await dbClient.Queryable<MsMemberEntity>()
+        return await dbClient.Queryable<MsAccount>()
         .WhereIF(recIds != null, it => recIds!.Contains(it.Id))
     .Select(it => new MessageReceiverItem
     {
-        Label = it.Name ?? it.NickName ?? it.Account,
+        Label = it.Account,
         Value = it.Id
     })
 .ToListAsync();

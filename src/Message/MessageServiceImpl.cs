@@ -32,9 +32,9 @@ public class MessageServiceImpl : IMessageService, IScoped, IPrivateDependency
             1 => targets,   // 如果是指定成员，直接返回目标成员列表
             2 =>  // 如果是指定角色，ids都为角色
                 // 查询角色下所有成员
-               await DbClient.Queryable<MsMemberRoleEntity>()
+               await DbClient.Queryable<MsAccountRole>()
                            .Where(item => targets.Contains(item.RoleId))
-                           .Select(item => item.MemberId)
+                           .Select(item => item.AccountId)
                            .ToListAsync(),
             _ => [],// 默认返回空列表
         };

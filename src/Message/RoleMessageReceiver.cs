@@ -15,7 +15,7 @@ public class RoleMessageReceiver : IMessageReceiver
     /// </summary>
     public async Task<List<MessageReceiverItem>> GetMessageReceiverDataList(ISqlSugarClient dbClient, List<long>? recIds = null)
     {
-        return await dbClient.Queryable<MsRoleEntity>()
+        return await dbClient.Queryable<MsRole>()
             .WhereIF(recIds != null, it => recIds!.Contains(it.Id))
             .Select(it => new MessageReceiverItem
             {

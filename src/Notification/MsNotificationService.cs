@@ -43,11 +43,11 @@ public class MsNotificationService : INotificationService
         // System messages with no sender go out with Sender null. Otherwise the sender's public
         // profile is looked up once per push.
         if (message.SenderId != null)
-            notificationData.Sender = await DbClient.Queryable<MsMemberEntity>().Where(item => item.Id == message.SenderId)
+            notificationData.Sender = await DbClient.Queryable<MsAccount>().Where(item => item.Id == message.SenderId)
                 .Select(item => new NotificationSender()
                 {
                     Id = item.Id,
-                    NickName = item.NickName,
+                    NickName = item.Account,
                     Avatar = item.Avatar,
                 }).FirstAsync();
 

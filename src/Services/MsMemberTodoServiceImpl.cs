@@ -38,8 +38,8 @@ namespace BelraNo.Ms.Services
             if (todo.RelatedMemberIds?.Count > 0)
             {
                 //发送人信息
-                var memberInfo = await DbClient.Queryable<MsMemberEntity>().Where(it => it.Id == todo.MemberId).FirstAsync();
-                var memberName = memberInfo.Name ?? memberInfo.NickName;
+                var memberInfo = await DbClient.Queryable<MsAccount>().Where(it => it.Id == todo.MemberId).FirstAsync();
+                var memberName = memberInfo.Account;
                 await MessageService.SendMessage("Todo", ["MS"], memberName + "->" + todo.Intro, todo.Content ?? todo.Intro, todo.RelatedMemberIds, todo.Creator, todoId);
             }
         }
