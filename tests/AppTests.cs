@@ -25,7 +25,7 @@ public class AppTests(AppFactory app)
     }
 
     [Fact]
-    public async Task Sign_in_is_refused_for_a_wrong_password_or_captcha()
+    public async Task Sign_in_is_refused_for_a_wrong_password_or_captcha_or_a_disabled_or_deleted_account()
     {
         var account = app.SeedAccount();
         var client = app.NewClient();
@@ -33,6 +33,12 @@ public class AppTests(AppFactory app)
         var wrongPassword = await app.Login(client, account.Account, "another-password");
         Assert.Equal(HttpStatusCode.BadRequest, wrongPassword.StatusCode);
         Assert.Equal("登录失败！", (await wrongPassword.Body()).GetProperty("msg").GetString());
+        foreach (var (valid, deleted) in new[] { (YesOrNoEnum.N, YesOrNoEnum.N), (YesOrNoEnum.Y, YesOrNoEnum.Y) })
+        {
+            var hidden = new MsAccount { Account = AppFactory.NewName(), Password = AppFactory.Hash(AppFactory.Password), PasswordUpdateDatetime = DateTime.Now, Valid = valid, IsDelete = deleted };
+            app.Seed(hidden);
+            Assert.Equal("登陆失败！", (await (await app.Login(client, hidden.Account)).Body()).GetProperty("msg").GetString());
+        }
 
         var noCode = await client.PostAsJsonAsync("app/login", new { account = account.Account, password = AppFactory.Hash(AppFactory.Password) });
         Assert.Equal(400, await noCode.Code());

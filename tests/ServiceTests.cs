@@ -84,7 +84,7 @@ public class ServiceTests(AppFactory app)
     }
 
     [Fact]
-    public void Verify_code_login_counts_a_wrong_code_and_signs_in_with_the_right_one()
+    public void Verify_code_login_counts_a_wrong_code_and_signs_in_once_with_the_right_one()
     {
         var account = app.SeedAccount();
         using var request = Request();
@@ -95,6 +95,7 @@ public class ServiceTests(AppFactory app)
         Assert.Throws<LoginFailException>(() => service.VerifyCodeLogin(account.Account, "654321"));
         Assert.Equal(1, app.Db.Queryable<MsAccount>().Where(a => a.Id == account.Id).First()!.ErrorCount);
         Assert.Equal(account.Account, service.VerifyCodeLogin(account.Account, "123456").Account);
+        Assert.Throws<LoginFailException>(() => service.VerifyCodeLogin(account.Account, "123456"));
         Assert.Contains(".AspNetCore.Cookies", app.Services.GetRequiredService<IHttpContextAccessor>().HttpContext!.Response.Headers.SetCookie.ToString());
     }
 

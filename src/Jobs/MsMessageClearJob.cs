@@ -6,13 +6,13 @@ namespace BelraNo.Ms.Jobs;
 
 public class MsMessageClearJob : IJob
 {
-    private readonly ILogger<MsAppLogClearJob> _logger;
+    private readonly ILogger<MsMessageClearJob> _logger;
     private readonly IOptionsMonitor<MsSettingsOptions> _msAppOptions;
     private readonly ISqlSugarClient _dbClient;
 
 
 
-    public MsMessageClearJob(ILogger<MsAppLogClearJob> logger, IOptionsMonitor<MsSettingsOptions> msAppOptions, ISqlSugarClient dbClient)
+    public MsMessageClearJob(ILogger<MsMessageClearJob> logger, IOptionsMonitor<MsSettingsOptions> msAppOptions, ISqlSugarClient dbClient)
     {
         _logger = logger;
         _msAppOptions = msAppOptions;

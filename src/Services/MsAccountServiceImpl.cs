@@ -1,4 +1,5 @@
 using BelraNo.Authorization;
+using BelraNo.Dataview;
 using BelraNo.DependencyInjection;
 using BelraNo.FriendlyException;
 using BelraNo.Ms.Data.Entitys;
@@ -43,11 +44,11 @@ namespace BelraNo.Ms.Services
         public virtual Task SendPasswordEmail(string emailAddress, string password) => memberService.SendPasswordEmail(emailAddress, password);
 
         /// <summary>
-        /// 获取登录账号基础信息
+        /// 获取登录账号基础信息：只取有效、未删除的账号
         /// </summary>
         public virtual MsAccount? GetBaseMemberInfo(string account)
         {
-            return this.GetFirst(a => a.Account == account || a.Email == account || a.Phone == account);
+            return this.GetFirst(a => (a.Account == account || a.Email == account || a.Phone == account) && a.Valid == YesOrNoEnum.YES && a.IsDelete == YesOrNoEnum.NO);
         }
 
         /// <summary>

@@ -233,6 +233,7 @@ namespace BelraNo.Ms.Services
 
             var member = AccountService.GetBaseMemberInfo(account) ?? throw Bah("登陆失败！");
             LoginUserVerify(member, () => FixedTimeStringEquals(code, GetLoginVerifyCode(account)));
+            RemoveLoginVerifyCode(account);
             AuthenticationServiceProvider.SignIn(CreateSignInUserIdentity(member));
             WriteLoginLog(account, MsLoginStatusEnum.SUCCESS);
             return member.Adapt<LoginResultDto>();
