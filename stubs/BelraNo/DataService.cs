@@ -9,6 +9,7 @@ using System.Text.Json;
 using BelraNo.Database;
 using BelraNo.FriendlyException;
 using BelraNo.UnifyResult;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using SqlSugar;
 
@@ -311,7 +312,8 @@ public abstract class DataviewApiController<T> : ControllerBase where T : class,
 
 public record DataviewTreeNode(string Label, long Value, string Icon, List<DataviewTreeNode> Children);
 
-/// <summary>The controller a [DataviewTree] class gets: the generic actions and the tree.</summary>
+/// <summary>The controller a [DataviewTree] class gets: the generic actions and the tree, for signed-in callers.</summary>
+[Authorize]
 public class DataviewTreeApiController<T> : DataviewApiController<T> where T : class, IDataviewTree<T>, new()
 {
     /// <summary>Every row, nested under its parent (by the tree's ParentIdFieldName) into Children.</summary>
