@@ -84,15 +84,14 @@ public class MsAccountController : DataviewApiController<MsAccountDv>
         if (data.ApproveResult == "1")
         {
             var member = DataService.GetDetailMainRecId(data.Id);
-            if (member != null && !string.IsNullOrEmpty(member.Email))
-            {
-                // The email is sent before the save, so a failed save still leaves the password
-                // mailed.
-                _accountService.SendPasswordEmail(member.Email,pwd);
-            }
             row["Roles"]=data.Roles;
             row["Password"]=md5pwd;
             DataService.SaveData(row);
+            if (member != null && !string.IsNullOrEmpty(member.Email))
+            {
+                // The email is sent after the save, so a failed save mails no password.
+                _accountService.SendPasswordEmail(member.Email,pwd);
+            }
             // The plain password is returned to the caller.
             return pwd;
         }

@@ -89,18 +89,18 @@ namespace BelraNo.Ms.Controllers
             {
                 //获取当前账号
                 var member = DataService.GetDetailMainRecId(data.Id);
-                // Members with no email get no message, and the returned password is then the only
-                // copy.
-                if (!string.IsNullOrEmpty(member?.Email))
-                {
-                    MemberService.SendPasswordEmail(member.Email, password);
-                }
                 //设置角色
                 saveData["Roles"] = data.Roles;
                 // Only the hash is stored; the plain password is returned once to the caller.
                 saveData["Password"] = passwordHash;
                 //保存结果
                 DataService.SaveData(saveData);
+                // Members with no email get no message, and the returned password is then the only
+                // copy.
+                if (!string.IsNullOrEmpty(member?.Email))
+                {
+                    MemberService.SendPasswordEmail(member.Email, password);
+                }
                 return password;
             }
             else {

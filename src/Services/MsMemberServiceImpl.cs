@@ -264,7 +264,7 @@ namespace BelraNo.Ms.Services
                 }
                 return this.ResetPassword(member);
             }
-            catch
+            catch (AppFriendlyException)
             {
                 throw Oops.Bah("重置失败,当前账号不存在!");
             }

@@ -23,7 +23,7 @@ public class RegionEntity:BaseEntity
     /// <summary>
     /// 等级。可选值:0,1,2(省市区县,省份，城市，区县)
     /// </summary>
-    [SugarColumn(ColumnName="level",Length = 3,ColumnDataType="tinyint",DefaultValue="1",IsOnlyIgnoreInsert=true)]
+    [SugarColumn(ColumnName="level",Length = 3,ColumnDataType="tinyint",DefaultValue="1")]
     public int Level { get; set; } = 1;
 
     /// <summary>
