@@ -28,7 +28,7 @@ public class LoginActionAttribute : Attribute, IAsyncActionFilter, IOrderedFilte
     {
         var ip = context.HttpContext.GetRemoteIpAddressToIPv4();
         var ipWhiteListService = context.HttpContext.RequestServices.GetService<IIpAccessControlService>();
-        var lappService = context.HttpContext.RequestServices.GetService<IMsAppService>();
+        var appService = context.HttpContext.RequestServices.GetService<IMsAppService>();
         // If the access-control service is not registered, the request is denied just as for a
         // rejected IP.
         if (ipWhiteListService is not null && (ipWhiteListService.VerifyLogin(ip)))
@@ -42,13 +42,13 @@ public class LoginActionAttribute : Attribute, IAsyncActionFilter, IOrderedFilte
             {
                 // LoginLockException derives from LoginFailException, so it must be tested first
                 // or locks would be recorded as plain failures.
-                if (e is LoginLockException loginLuckExc)
+                if (e is LoginLockException loginLockExc)
                 {
-                    lappService?.WriteLoginLog(loginLuckExc.LoginAccount, MsLoginStatusEnum.LOCK);
+                    appService?.WriteLoginLog(loginLockExc.LoginAccount, MsLoginStatusEnum.LOCK);
                 }
                 else if (e is LoginFailException loginFailExc)
                 {
-                    lappService?.WriteLoginLog(loginFailExc.LoginAccount, MsLoginStatusEnum.FAIL);
+                    appService?.WriteLoginLog(loginFailExc.LoginAccount, MsLoginStatusEnum.FAIL);
                 }
                 // A bare throw keeps the stack trace and passes the error on to the usual error
                 // handling. Logging only records the attempt.
@@ -60,7 +60,7 @@ public class LoginActionAttribute : Attribute, IAsyncActionFilter, IOrderedFilte
             // Setting Result without calling next skips the action and returns a 403 JSON body.
             context.Result = new JsonResult(new RESTfulResult<object>()
             {
-                Code = 403,
+                Code = StatusCodes.Status403Forbidden,
                 Msg = "拒绝访问"
             }, UnifyContext.GetSerializerSettings(context));
         }

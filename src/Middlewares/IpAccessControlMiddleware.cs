@@ -31,17 +31,13 @@ namespace BelraNo.Ms.Middlewares
         public async Task InvokeAsync(HttpContext context)
         {
             bool accessResult = true;
-            var accessUrl = context.GetRemoteIpAddressToIPv4();
+            var accessIp = context.GetRemoteIpAddressToIPv4();
             if (MsAppOptions.CurrentValue.UseIpAccessControl)
             {
                 var ipAccessService = context.RequestServices.GetService<IIpAccessControlService>();
-                if (ipAccessService != null && accessUrl != null)
+                if (ipAccessService != null && accessIp != null)
                 {
-                    accessResult = ipAccessService.VerifyAccess(accessUrl);
-                    if (!accessResult)
-                    {
-                        accessResult = false;
-                    }
+                    accessResult = ipAccessService.VerifyAccess(accessIp);
                 }
             }
 
@@ -51,8 +47,8 @@ namespace BelraNo.Ms.Middlewares
             }
             else
             {
-                Log.LogInformation("IP:" + accessUrl + " 访问被拒绝");
-                await context.Response.WriteAsJsonAsync(new RESTfulResult<object>() { Code = System.Net.HttpStatusCode.Forbidden.GetHashCode(), Msg = "拒绝访问" });
+                Log.LogInformation("IP:" + accessIp + " 访问被拒绝");
+                await context.Response.WriteAsJsonAsync(new RESTfulResult<object>() { Code = StatusCodes.Status403Forbidden, Msg = "拒绝访问" });
             }
         }
     }
