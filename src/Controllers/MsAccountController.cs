@@ -30,7 +30,7 @@ public class MsAccountController : DataviewApiController<MsAccountDv>
     [HttpPost("list")]
     public RESTfulResult<List<MsAccountDv>> MemberTurnPageList(MemberPageListVo queryListVo)
     {
-        var _queryContext = new DataServiceQueryContext()
+        var queryContext = new DataServiceQueryContext()
         {
             Condition = queryListVo.GetQueryCondition(),
             OrderBy = queryListVo.GetOrderByCondition(),
@@ -42,20 +42,20 @@ public class MsAccountController : DataviewApiController<MsAccountDv>
         if (queryListVo.ExcludeRoleIds?.Count > 0)
         {
             // Makes sure a condition group exists before a filter is added to it.
-            _queryContext.Condition ??= new QueryConditionGroup();
+            queryContext.Condition ??= new QueryConditionGroup();
             var memberIds = _accountService.GetMemberByRoleIds(queryListVo.ExcludeRoleIds).Select(it => it.Id).ToArray();
             // With no matching accounts, no "notin" filter is added.
             if (memberIds.Any())
             {
                 // Ids go in as one comma-separated string, e.g. "3,7,12".
-                _queryContext.Condition?.AddWhere("Id", "notin", string.Join(",", memberIds));
+                queryContext.Condition?.AddWhere("Id", "notin", string.Join(",", memberIds));
             }
         }
-        var list =DataService.SelectList(_queryContext);
+        var list =DataService.SelectList(queryContext);
         return new RESTfulResult<List<MsAccountDv>>()
         {
-            Code=200,
-            TotalRecCount = _queryContext.TotalRecCount,
+            Code=StatusCodes.Status200OK,
+            TotalRecCount = queryContext.TotalRecCount,
             Data = list,
         };
     }
@@ -68,11 +68,9 @@ public class MsAccountController : DataviewApiController<MsAccountDv>
     [HttpPost("active")]
     public string AccountApplyApprove(AccountActiveVo data)
     {
-        // Item1 is the plain password and Item2 its MD5 form. A password is generated even when
-        // the account is rejected.
-        var pwdResult= _accountService.CreatePassword();
-        var pwd=pwdResult.Item1;
-        var md5pwd = pwdResult.Item2;
+        // The plain password and its MD5 form; one is generated even when the account is
+        // rejected.
+        var (pwd, md5pwd) = _accountService.CreatePassword();
         // long.Parse and int.Parse throw on non-numeric input.
         var row = new Dictionary<string, object>()
         {

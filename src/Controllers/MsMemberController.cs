@@ -72,9 +72,7 @@ namespace BelraNo.Ms.Controllers
         public string AccountApplyApprove(AccountActiveVo data)
         {
             // A password is created on every call, even on rejection, where it goes unused.
-            var r = MemberService.CreatePassword();
-            string password = r.Item1;
-            string passwordHash = r.Item2;
+            var (password, passwordHash) = MemberService.CreatePassword();
 
             // Id and ApproveResult are parsed, so a non-numeric value throws before anything is
             // saved.

@@ -87,7 +87,7 @@ public class MsMessageController(IAuthenticationServiceProvider authenticationSe
   public async Task<MsMessageEntity?> Read(long messageId)
   {
     var authUserId = await AuthenticationServiceProvider.GetAuthUserIdAsync();
-    return authUserId is not null ? await MessageService.ReadMessage(authUserId!.Value, messageId) : null;
+    return authUserId is not null ? await MessageService.ReadMessage(authUserId.Value, messageId) : null;
   }
   #endregion
 
@@ -99,7 +99,7 @@ public class MsMessageController(IAuthenticationServiceProvider authenticationSe
   public async Task<int> UnreadCount()
   {
     var authUserId = await AuthenticationServiceProvider.GetAuthUserIdAsync();
-    return authUserId is not null ? await MessageService.GetUnreadCountByMemberId(authUserId!.Value) : 0;
+    return authUserId is not null ? await MessageService.GetUnreadCountByMemberId(authUserId.Value) : 0;
   }
   #endregion
 
