@@ -14,7 +14,7 @@ public class LoginFailException : AppFriendlyException
     public LoginFailException(string loginAccount, string message = "登录失败！") : base(message, 400)
     {
         LoginAccount = loginAccount;
-        StatusCode = 400;
+        StatusCode = StatusCodes.Status400BadRequest;
     }
 }
 

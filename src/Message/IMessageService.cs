@@ -18,7 +18,7 @@ public interface IMessageService
   /// The sender and record id are optional; callers leave out the sender for messages without a
   /// member sender.
   /// </summary>
-  Task SendMessage(string Type, string[] notifications, string title, string content, List<long> targets, long? senderId = null, long? recId = null);
+  Task SendMessage(string type, string[] notifications, string title, string content, List<long> targets, long? senderId = null, long? recId = null);
 
   Task<MsMessageEntity?> ReadMessage(long memberId, long messageId);
 }

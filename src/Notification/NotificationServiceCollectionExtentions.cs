@@ -21,11 +21,11 @@ namespace BelraNo.Ms.Notification
 
                 var assembly = module.GetType().Assembly;
 
-                var serviceImplemetTypes = assembly.ExportedTypes
+                var serviceImplementTypes = assembly.ExportedTypes
                     .Where(it => typeof(INotificationService).IsAssignableFrom(it)
                                 && !it.IsInterface).ToList();
 
-                foreach (var type in serviceImplemetTypes)
+                foreach (var type in serviceImplementTypes)
                 {
                     var attribute = type.GetCustomAttribute<NotificationTypeAttribute>();
                     var key = attribute?.Key ?? type.Name.Replace("NotificationService", "").ToUpper();

@@ -51,7 +51,7 @@ namespace BelraNo.Ms.Services
             var nowTime = DateTime.Now;
             if (msOptions.PasswordUpdateTimeCycle > 0)
             {
-                DateTime? lastUpdateTime = member.PasswordUpdateDatetime ?? member.UpdatedAt ?? null;
+                DateTime? lastUpdateTime = member.PasswordUpdateDatetime ?? member.UpdatedAt;
                 if (!lastUpdateTime.HasValue)
                 {
                     throw new PasswordSecurityException(member.Account, "监测到密码存在安全风险,请前去修改密码!");
@@ -109,7 +109,6 @@ namespace BelraNo.Ms.Services
                 }, t => t.Id == authUserId);
                 throw new LoginFailException(member.Account, "登录失败！");
             }
-            return;
         }
 
         private static bool FixedTimeStringEquals(string left, string right)

@@ -37,12 +37,12 @@ public class MsMemberRoleServiceImpl : IMsMemberRoleService, IScoped, IPrivateDe
             // Throws on a non-numeric RoleId; that exception reaches the catch, which rolls back
             // and rethrows.
             long roleId = long.Parse(nonRoleMemberPageListVo.RoleId);
-            var memberRoleSqlSugar = SqlSugarClient.Queryable<MsMemberRoleEntity>().
+            var memberRoleQuery = SqlSugarClient.Queryable<MsMemberRoleEntity>().
                 Where(item => item.RoleId == roleId)
                 ;
             // Reads the role's links in the same transaction as the member query, so both see the
             // same data.
-            var memberRoleList = memberRoleSqlSugar.ToList();
+            var memberRoleList = memberRoleQuery.ToList();
             /* 会员ID */
             var memberIds = memberRoleList
                 .Select(memberRole => memberRole.MemberId)

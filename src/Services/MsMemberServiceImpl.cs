@@ -22,11 +22,11 @@ namespace BelraNo.Ms.Services
         /// <summary>
         /// 创建成员密码
         /// </summary>
-        /// <param name="rawPassowrd"></param>
+        /// <param name="rawPassword"></param>
         /// <returns></returns>
-        public static string CreatePassword(string rawPassowrd)
+        public static string CreatePassword(string rawPassword)
         {
-            return MD5Encryption.Encrypt("<password-salt>" + rawPassowrd);
+            return MD5Encryption.Encrypt("<password-salt>" + rawPassword);
         }
 
         /// <summary>
@@ -132,9 +132,9 @@ namespace BelraNo.Ms.Services
                 {
                     var parentMenus = new List<MsMenuEntity> { menu };
 
-                    MsMenuEntity? FindParentMenu(long? memberId)
+                    MsMenuEntity? FindParentMenu(long? menuId)
                     {
-                        return memberId is null ? null : allMenus.FirstOrDefault(menu => menu.Id == memberId);
+                        return menuId is null ? null : allMenus.FirstOrDefault(menu => menu.Id == menuId);
                     }
 
                     var parentMenu = FindParentMenu(menu.Pid);
