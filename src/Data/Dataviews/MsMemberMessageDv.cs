@@ -19,6 +19,6 @@ namespace BelraNo.Ms.Data.Dataviews
         /// Message type, as the message's type column stores it ("Message", "Todo").
         /// </summary>
         [JoinColumn(Alias = "m", Name = nameof(MsMessageEntity.Type))]
-        public string type { get; set; } = string.Empty;
+        public string Type { get; set; } = string.Empty;
     }
 }
